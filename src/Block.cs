@@ -238,7 +238,7 @@ public class Block : MonoBehaviour
                             float x = touch.deltaPosition.x;
                             float y = touch.deltaPosition.y;
 
-                            if (x > 0 || y > 0)
+                            if (x != 0 || y != 0)
                             {
                                 touchmoved = true;
                                 if (Mathf.Abs(x) > Mathf.Abs(y))
