@@ -96,8 +96,8 @@ public class InputManager : MonoBehaviour {
 			else if(axisName=="LY") return -Input.GetAxis(leftStickY);
 			else if(axisName=="RX") return Input.GetAxis(rightStickX);
 			else if(axisName=="RY") return -Input.GetAxis(rightStickY);
-			else if(axisName=="LT") return Input.GetAxis(rightStickX);
-			else if(axisName=="RT") return Input.GetAxis(rightStickY);
+			else if(axisName=="LT") return Input.GetAxis(leftTrigger);
+			else if(axisName=="RT") return Input.GetAxis(rightTrigger);
 			else return 0;
 	}
 

@@ -147,6 +147,7 @@ public class LanguageManager : MonoBehaviour
 				// The stored list is replaced even when a download failed, so that file is not
 				// fetched again until the server version rises.
 				GUISettingss.langsVersions = newLangVersions;
+				PlayerPrefs.SetString("LangVersions", newLangVersions);
 			}
 		}
 

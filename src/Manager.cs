@@ -25,6 +25,8 @@ public class Manager : MonoBehaviour
 	public GameObject lineDestroyer;
 	public GameObject[] lineBlock;
 	public AudioClip stack;
+	public AudioSource music;
+	public GUISettingss settings;
 	private bool gameOver;
 
 	public void Start ()
@@ -41,6 +43,13 @@ public class Manager : MonoBehaviour
 		isClassic = GUISettingss.classicGame;
 		fallSpeed = GUISettingss.selectionLevel;
 		moveDelay = 0.1f;
+		// The touch areas in screen pixels from the bottom left: the left and right thirds, and the
+		// middle third split into rotate above and down below.
+		Block.leftRect = new Rect(0, 0, Screen.width / 3, Screen.height);
+		Block.rightRect = new Rect(Screen.width * 2 / 3, 0, Screen.width / 3, Screen.height);
+		Block.rotRect = new Rect(Screen.width / 3, Screen.height / 2, Screen.width / 3, Screen.height / 2);
+		Block.downRect = new Rect(Screen.width / 3, 0, Screen.width / 3, Screen.height / 2);
+		music.Play();
 		NewPiece(1);
 	}
 
@@ -48,6 +57,30 @@ public class Manager : MonoBehaviour
 	{
 		if (gameOver && (Input.GetButtonDown("Drop") || Input.GetKeyDown(KeyCode.Space)))
 			Application.LoadLevel("Game");
+		// Escape pauses and shows the settings screen, and closes it again, saving what it edits
+		// under the keys that the intro loads.
+		if (Input.GetKeyDown(KeyCode.Escape))
+		{
+			paused = !paused;
+			settings.enabled = paused;
+			if (!paused)
+				SaveOptions();
+		}
+		music.volume = GUISettingss.volumeBG;
+	}
+
+	void SaveOptions ()
+	{
+		PlayerPrefs.SetFloat("VolumeFX", GUISettingss.volumeFX);
+		PlayerPrefs.SetFloat("VolumeBG", GUISettingss.volumeBG);
+		PlayerPrefs.SetInt("Level", GUISettingss.selectionLevel);
+		PlayerPrefs.SetInt("ShowInstructions", GUISettingss.showInstructions ? 1 : 0);
+		PlayerPrefs.SetInt("ShowControls", GUISettingss.showControls ? 1 : 0);
+		PlayerPrefs.SetInt("RelaxMode", GUISettingss.relaxMode ? 1 : 0);
+		PlayerPrefs.SetInt("CounterRotation", GUISettingss.counterRotation ? 1 : 0);
+		PlayerPrefs.SetInt("ClassicGame", GUISettingss.classicGame ? 1 : 0);
+		PlayerPrefs.SetInt("SlideControl", GUISettingss.slideControl ? 1 : 0);
+		PlayerPrefs.SetInt("Language", GUISettingss.defaultLanguage);
 	}
 
 	public void NewPiece (int row)

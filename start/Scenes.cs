@@ -57,6 +57,13 @@ public static class Scenes
 		game.blocks = new[] { L, T, S, J, Z, I, O }.Select(m => Piece(m, cube)).ToArray();
 		game.lineDestroyer = line.gameObject;
 		game.stack = Clip("stack", 0.2f);
+		game.music = new GameObject("Music").AddComponent<AudioSource>();
+		game.music.clip = Clip("music", 60);
+		game.music.loop = true;
+		game.settings = new GameObject("Settings").AddComponent<GUISettingss>();
+		game.settings.skintop = game.settings.skinmiddle = game.settings.skinbottom = game.settings.skinrest = new GUISkin();
+		game.settings.skinFlags = Enumerable.Range(0, 12).Select(i => new GUISkin()).ToArray();
+		game.settings.enabled = false;
 
 		for (int i = 0; i < 4; i++)
 		{

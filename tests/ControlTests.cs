@@ -37,6 +37,17 @@ public class ControlTests : Run
 	}
 
 	[Fact]
+	public void TheTriggerAxesReadTheTriggers ()
+	{
+		Engine.Boot("About");
+		InputManager.SetXBoxPad();
+		Engine.Hold("3rd axis", 0.8f);
+		Engine.Step(1);
+		Assert.Equal(0.8f, InputManager.GetAxis("LT", 1));
+		Assert.Equal(0.8f, InputManager.GetAxis("RT", 1));
+	}
+
+	[Fact]
 	public void AHoveredLetterEasesToWhiteTurnsOnceAndEasesBack ()
 	{
 		StartGame();
