@@ -10,6 +10,7 @@ public class IntroTests : Run
 		Engine.Boot("Intro");
 		Engine.Wait(1.9f);
 		Assert.Equal("Intro", Engine.scene);
+		Assert.False(Drew("Download New Version"));
 		Engine.Wait(0.5f);
 		Assert.Equal("Game", Engine.scene);
 		Assert.False(GUIAbout.unlocked);
