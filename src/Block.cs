@@ -143,6 +143,11 @@ public class Block : MonoBehaviour
                 Vector3 restPos = transform.position;
                 restPos.y = tempy;
                 transform.position = restPos;
+
+                // A move or turn during the bounce can leave the piece over an empty cell, and then
+                // it falls on from there.
+                if (!CheckBlock(0, -1, true))
+                    continue;
                 
                 // The field already holds 1s for these cells from the last CheckBlock restore, so
                 // the locked cubes stay occupied.
@@ -588,7 +593,9 @@ public class Block : MonoBehaviour
 		// While canMove is false, Update starts no new move, so moveDelay sets the repeat rate
 		// when a direction is held.
 		yield return new WaitForSeconds(Manager.moveDelay);
-		canMove = true;
+		// A fast drop started during the delay keeps sideways moves off until it is released.
+		if(fallSpeed == Manager.fallSpeed)
+			canMove = true;
 	}
 
 	public IEnumerator Fall()

@@ -228,32 +228,41 @@ public class InputManager : MonoBehaviour {
 		}
 	}
 	
+	// The analog d-pad directions and triggers that the last GetButtonUp call for them found pressed.
+	static System.Collections.Generic.HashSet<string> analogPressed = new System.Collections.Generic.HashSet<string>();
+
+	// An axis has no release frame of its own, so a release is the first call that finds the
+	// control let go after one that found it pressed.
+	static bool Released(string buttonName, bool pressed){
+		if(pressed) analogPressed.Add(buttonName);
+		else if(analogPressed.Remove(buttonName)) return true;
+		return false;
+	}
+
 	/// <summary>
-	/// In the analog branches this returns true whenever the axis is inside the threshold, not only
-	/// on the release frame. For example, an idle d-pad reads DPL as up.
+	/// In the analog branches the press tests are those of GetButton, and a release is reported
+	/// once, on the first call after the control is let go.
 	/// </summary>
 	public static bool GetButtonUp(string buttonName, int playerNumber){
 		if(analogDpad){
 			float tempVal = Input.GetAxis(dPadX);
 			if(buttonName=="DPL") { 
-				// These are the complements of the press tests, so the comparison flips and the
-				// threshold stays at ±0.5.
-				return tempVal>-0.5f;
+				return Released(buttonName, tempVal<-0.5f);
 			} else if(buttonName=="DPR") { 
-				return tempVal<0.5f;
+				return Released(buttonName, tempVal>0.5f);
 			}
 			tempVal = Input.GetAxis(dPadY);
 			if(invertedYPad){
 				if(buttonName=="DPU") {
-					return tempVal<0.5f;
+					return Released(buttonName, tempVal>0.5f);
 				} else if(buttonName=="DPD") {
-					return tempVal>-0.5f;
+					return Released(buttonName, tempVal<-0.5f);
 				}
 			} else {
 				if(buttonName=="DPU") {
-					return tempVal>-0.5f;
+					return Released(buttonName, tempVal<-0.5f);
 				} else if(buttonName=="DPD") {
-					return tempVal<0.5f;
+					return Released(buttonName, tempVal>0.5f);
 				}
 			}
 		} else {
@@ -273,11 +282,9 @@ public class InputManager : MonoBehaviour {
 			if(analogTriggers){
 				float tempVal = Input.GetAxis(leftTrigger);
 				if(buttonName=="SLB") {
-					// The complement of the ±0.7 trigger press tests, read from the same shared
-					// axis.
-					return tempVal<0.7f;
+					return Released(buttonName, tempVal>0.7f);
 				} else if(buttonName=="SRB") {
-					return tempVal>-0.7f;
+					return Released(buttonName, tempVal<-0.7f);
 				}
 			} else {
 				if(buttonName=="SLB") return Input.GetButtonUp(leftBottom);

@@ -79,7 +79,7 @@ public class LanguageManager : MonoBehaviour
 
 		// Reloads so that any files downloaded by GetNewLangs take effect. The first load shows
 		// the bundled text in the meantime.
-		StartCoroutine(LoadLanguage(GUISettingss.defaultLanguage));
+		yield return StartCoroutine(LoadLanguage(GUISettingss.defaultLanguage));
 
 		allDone = true;
 			
@@ -108,11 +108,11 @@ public class LanguageManager : MonoBehaviour
 			string newLangVersions = urllangs.text;
 
 			if(newLangVersions != GUISettingss.langsVersions) {
-				// Each line of the version list is "name,version". Lines are paired by index, so
-				// the server list must have at least as many lines as the stored one, in the same
-				// order.
-				string [] onlines = (newLangVersions).Split("\n"[0]);
-				string [] lines = (GUISettingss.langsVersions).Split("\n"[0]);
+				// Each line of the version list is "name,version", and empty lines, such as the
+				// one after a final newline, are left out. Lines are paired by index, so the server
+				// list must have at least as many lines as the stored one, in the same order.
+				string [] onlines = (newLangVersions).Split(new char [] {'\n'}, System.StringSplitOptions.RemoveEmptyEntries);
+				string [] lines = (GUISettingss.langsVersions).Split(new char [] {'\n'}, System.StringSplitOptions.RemoveEmptyEntries);
 
 				for(int i=0; i<lines.Length; i++) {
 
@@ -186,9 +186,8 @@ public class LanguageManager : MonoBehaviour
 				string Trn = lines[i].Split(new string [] {" = "}, System.StringSplitOptions.None)[1];
 				// "#n" in a file stands for a line break.
 				Trn = Trn.Replace("#n","\n");
-				// Hashtable.Add throws on a repeated key, which would end this load before
-				// langPack is replaced.
-				newLangPack.Add(Key, Trn);
+				// A repeated key keeps the text of its last line.
+				newLangPack[Key] = Trn;
 			}
 		}
 

@@ -10,6 +10,7 @@ public class ControlTests : Run
 		Application.platform = RuntimePlatform.WindowsPlayer;
 		Assert.False(InputManager.SetPad());
 		Assert.Equal("XBox", InputManager.gamePadName);
+		Assert.False(InputManager.GetButtonUp("DPL", 1));
 		Engine.Hold("6th axis", -1);
 		Engine.Hold("7th axis", -1);
 		Engine.Hold("Y axis", -0.5f);
@@ -20,11 +21,13 @@ public class ControlTests : Run
 		Assert.True(InputManager.GetButton("DPD", 1));
 		Assert.Equal(0.5f, InputManager.GetAxis("LY", 1));
 		Assert.True(InputManager.GetButtonDown("A", 1));
+		Assert.False(InputManager.GetButtonUp("DPL", 1));
 		Engine.Step(1);
 		Assert.False(InputManager.GetButtonDown("A", 1));
 		Engine.Release();
 		Engine.Step(1);
 		Assert.True(InputManager.GetButtonUp("A", 1));
+		Assert.True(InputManager.GetButtonUp("DPL", 1));
 
 		Application.platform = RuntimePlatform.LinuxPlayer;
 		Engine.Joysticks("Sony PLAYSTATION(R)3 Controller");

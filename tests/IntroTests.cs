@@ -46,10 +46,11 @@ public class IntroTests : Run
 		Assert.Equal("Game Over", LanguageManager.GetText("Game Over"));
 		Assert.Equal("No Such Key", LanguageManager.GetText("No Such Key"));
 
-		File.WriteAllText(Path.Combine(LanguageManager.langspath, "English.txt"), "Game Over = The End\n");
+		File.WriteAllText(Path.Combine(LanguageManager.langspath, "English.txt"), "Score = Points\nGame Over = The End\nScore = Points\n");
 		Engine.Boot("Intro");
 		Engine.Wait(0.1f);
 		Assert.Equal("The End", LanguageManager.GetText("Game Over"));
+		Assert.Equal("Points", LanguageManager.GetText("Score"));
 
 		Application.systemLanguage = SystemLanguage.French;
 		Engine.Boot("Intro");

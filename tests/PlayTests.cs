@@ -98,6 +98,19 @@ public class PlayTests : Run
 	}
 
 	[Fact]
+	public void APieceMovedOffItsSupportDuringTheBounceFallsOn ()
+	{
+		StartGame();
+		Put(4, 16);
+		Block piece = Piece();
+		Until(() => piece.mScript.GetComponent<AudioSource>().isPlaying);
+		Play("hold 1 Horizontal=1\nwait 1");
+		Assert.Equal(0, Manager.piecesPlaced);
+		Assert.Same(piece, Piece());
+		Assert.DoesNotContain((5, 17), Cells());
+	}
+
+	[Fact]
 	public void ATurnIntoTheStackIsUndone ()
 	{
 		StartGame();

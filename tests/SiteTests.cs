@@ -49,4 +49,14 @@ public class SiteTests : Run, IDisposable
 		Assert.Contains("English,2", PlayerPrefs.GetString("LangVersions", ""));
 		Assert.Contains("Score = Points", File.ReadAllText(Path.Combine(LanguageManager.langspath, "English.txt")));
 	}
+
+	[Fact]
+	public void AStoredVersionListEndingInANewLineIsReadToItsEnd ()
+	{
+		string served = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "www", "www.gamestudio.example", PlayIntroSound.gameNameURL, "Languages", "version.txt"));
+		PlayerPrefs.SetString("LangVersions", served.Replace("English,2", "English,1"));
+		StartGame();
+		Assert.True(Drew("Points 0"));
+		Assert.Equal(served, PlayerPrefs.GetString("LangVersions", ""));
+	}
 }
