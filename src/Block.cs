@@ -411,7 +411,7 @@ public class Block : MonoBehaviour
         if (destructive)
 			SetBlock(1);
 
-		return check ? true : false;
+		return check;
 	}
 
 	public void RotateBlockLeft()
@@ -447,7 +447,7 @@ public class Block : MonoBehaviour
 						if(j < 3)
 							blockMatrix[j + i * 4] = blockMatrix[(j + 1) + i * 4];
 						else
-							blockMatrix[j + i * 4] = (byte) 0;
+							blockMatrix[j + i * 4] = 0;
 					}
 				}
 			}
@@ -519,7 +519,7 @@ public class Block : MonoBehaviour
 						if(i < 3)
 							blockMatrix[j + i * 4] = blockMatrix[j + (i + 1) * 4];
 						else
-							blockMatrix[j + i * 4] = (byte) 0;
+							blockMatrix[j + i * 4] = 0;
 					}
 				}
 			}
