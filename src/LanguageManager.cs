@@ -111,16 +111,16 @@ public class LanguageManager : MonoBehaviour
 				// Each line of the version list is "name,version", and empty lines, such as the
 				// one after a final newline, are left out. Lines are paired by index, so the server
 				// list must have at least as many lines as the stored one, in the same order.
-				string [] onlines = (newLangVersions).Split(new char [] {'\n'}, System.StringSplitOptions.RemoveEmptyEntries);
-				string [] lines = (GUISettingss.langsVersions).Split(new char [] {'\n'}, System.StringSplitOptions.RemoveEmptyEntries);
+				string [] onlines = newLangVersions.Split(new char [] {'\n'}, System.StringSplitOptions.RemoveEmptyEntries);
+				string [] lines = GUISettingss.langsVersions.Split(new char [] {'\n'}, System.StringSplitOptions.RemoveEmptyEntries);
 
 				for(int i=0; i<lines.Length; i++) {
 
-					string [] newlLangInfo = onlines[i].Split(","[0]);
+					string [] newLangInfo = onlines[i].Split(","[0]);
 
 					string [] langInfo = lines[i].Split(","[0]);
 
-					int newVer = int.Parse(newlLangInfo[1]);
+					int newVer = int.Parse(newLangInfo[1]);
 					int oldVer;
 
 					// A stored line with no version counts as version 1.
