@@ -75,7 +75,7 @@ public class PlayIntroSound : MonoBehaviour
     int idioma = 0;
     if (appStore == AppStore.TresDm) idioma = 5;
     string cSystemLang = Application.systemLanguage.ToString();
-    for (int i=0;i<12;i++)
+    for (int i=0;i<LanguageManager.langNames.Length;i++)
       if (LanguageManager.langNames[i]==cSystemLang)
         idioma = i;
     GUISettingss.defaultLanguage = PlayerPrefs.GetInt("Language",idioma);
@@ -269,7 +269,7 @@ public class PlayIntroSound : MonoBehaviour
     }
     
 //PUBLISHED VERSION and MAYOR VERSION
-    if (appStore == 0)
+    if (appStore == AppStore.WebSite)
     {
     WWW www2 = new WWW("http://www.gamesite.example/"+gameNameURL+"/downloads/version.txt");
     yield return www2;
@@ -298,7 +298,7 @@ public class PlayIntroSound : MonoBehaviour
 	GUI.Label(new Rect(theWidth/2-200,theHeight*0.1f,400,50), messageString);
 	GUI.skin.label.alignment = TextAnchor.UpperLeft;
 
-	if (appStore == 0)
+	if (appStore == AppStore.WebSite)
 	if (publmayorversion != mayorversion)
 	  if (GUI.Button(new Rect(theWidth/2-130,theHeight-80,260,60), LanguageManager.GetText("Download New Version")))
 		{
